@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class UIViewListenerHelper : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
