@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ExitGames.Client.Photon;
-using Doozy.Runtime.Mody;
 using Doozy.Runtime.Signals;
 using Doozy.Runtime.UIManager.Components;
 using Hope.Common.Code;
@@ -12,7 +11,6 @@ using Hope.Common.Protocol;
 using MongoDB.Bson;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

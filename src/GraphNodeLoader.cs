@@ -1,5 +1,4 @@
 using ExitGames.Client.Photon;
-using Doozy.Runtime.Mody;
 using Doozy.Runtime.UIManager;
 using Doozy.Runtime.UIManager.Components;
 using Hope.Common.Code;

@@ -1,7 +1,6 @@
 using Doozy.Runtime.Signals;
 using Peppermint.DataBinding;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>

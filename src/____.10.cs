@@ -1,14 +1,7 @@
 using Doozy.Runtime.UIManager.Containers;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.YamlDesign;
-using Hope.Common.YamlDesign.Settings;
-using Hope.登录服.Common;
-using Hope.登录服.Common.YamlDesign.config;
-using Hope.登录服.人物;
-using Michsky.UI.Dark;
 using Peppermint.DataBinding;
-using Photon.MmoDemo.Common;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,12 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using Doozy.Runtime.Reactor;
 using Doozy.Runtime.Signals;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
-using Photon.MmoDemo.Common;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.UI;
 
 /// <summary>

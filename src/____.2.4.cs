@@ -109,7 +109,7 @@ public class 装备视图 :BaseViewModel< 装备视图 >
         {
             // The connection is checked before the Id, so a disconnected player sees the network
             // state even when tapping an empty slot.
-            if (NetworkFactory.StatusCode != StatusCode.Connected)
+            if (NetworkFactory.StatusCode != StatusCode.Connect)
             {
                 小提示视图.ShowMessage($"网络状态异常：{NetworkFactory.StatusCode},{网络重连视图.AutoConnectAmount}");
                 return;

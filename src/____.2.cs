@@ -1,13 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using Doozy.Runtime.Signals;
-using Doozy.Runtime.UIManager.Animators;
 using Doozy.Runtime.UIManager.Containers;
-using Doozy.Runtime.UIManager.UIBehaviours;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.Dto;
 using Hope.Common.Protocol;
 using MongoDB.Bson;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Doozy.Runtime.UIManager;
 using Doozy.Runtime.UIManager.Components;
-using Doozy.Runtime.UIManager.UIBehaviours;
 using Hope.Common.Protocol;
 using Newtonsoft.Json;
 using UnityEngine;

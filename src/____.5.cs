@@ -1,19 +1,14 @@
 using Peppermint.DataBinding;
 
-using Doozy.Engine.Extensions;
-using Doozy.Engine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Hope.Common.Code;
 using ExitGames.Client.Photon;
-using 模拟登录测试;
-
-using Message = Peppermint.Common.Message.Message;
 
 
-using Hope.Message.Response.Task;
+
 
 /// <summary>
 /// Battle screen. It binds monster and dungeon info from 洪荒_战斗准备, sends battle commands for the

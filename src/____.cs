@@ -1,4 +1,3 @@
-using Doozy.Runtime.Mody;
 using Doozy.Runtime.Signals;
 using Doozy.Runtime.UIManager;
 using Doozy.Runtime.UIManager.Components;

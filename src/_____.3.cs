@@ -1,7 +1,5 @@
 using Peppermint.DataBinding;
 
-using Doozy.Engine.Extensions;
-using Doozy.Engine.UI;
 
 using System.Linq;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Doozy.Runtime.Reactor;
 using Doozy.Runtime.UIManager.Components;
 using Doozy.Runtime.UIManager.Containers;
 using ExitGames.Client.Photon;

@@ -1,7 +1,5 @@
 using Peppermint.DataBinding;
 
-using Doozy.Engine.Extensions;
-using Doozy.Engine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Bolt;
 using System;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Doozy.Runtime.Common.Extensions;
 using Doozy.Runtime.Signals;
 using MongoDB.Bson;
 using Newtonsoft.Json.Linq;

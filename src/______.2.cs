@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using Doozy.Runtime.Signals;
-using Doozy.Runtime.UIManager.Animators;
 using Doozy.Runtime.UIManager.Containers;
-using Doozy.Runtime.UIManager.UIBehaviours;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using MongoDB.Bson;

@@ -1,7 +1,5 @@
 using Peppermint.DataBinding;
 
-using Doozy.Engine.Extensions;
-using Doozy.Engine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,8 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Hope.Common.Code;
 using ExitGames.Client.Photon;
-using 模拟登录测试;
-using Hope.Common.Message.Request.Client;
 
 
 /// <summary>

@@ -1,7 +1,5 @@
 using Peppermint.DataBinding;
 
-using Doozy.Engine.Extensions;
-using Doozy.Engine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,12 +7,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Hope.Common.Code;
 using ExitGames.Client.Photon;
-using 模拟登录测试;
-
-using Message = Peppermint.Common.Message.Message;
 
 
-using Hope.Message.Response.Task;
+
 
 /// <summary>
 /// Shows a shop item's details when the server sends the 洪荒_商品详情 sub-event, and sends buy requests

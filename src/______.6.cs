@@ -1,5 +1,4 @@
 using Doozy.Runtime.UIManager.Containers;
-using Doozy.Runtime.UIManager.Containers.Internal;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using MongoDB.Bson;

@@ -1,13 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Doozy.Runtime.Reactor;
 using Doozy.Runtime.Signals;
 using Doozy.Runtime.UIManager.Containers;
 using ExitGames.Client.Photon;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
-using Photon.MmoDemo.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,15 +1,9 @@
-using DG.Tweening;
 using Doozy.Runtime.UIManager.Containers;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.登录服.Common;
-using Hope.登录服.Common.YamlDtype.config;
-using Hope.登录服.层级视图;
-using Michsky.UI.Dark;
 using MongoDB.Bson;
 using Newtonsoft.Json;
 using Peppermint.DataBinding;
-using Photon.MmoDemo.Common;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,13 +1,6 @@
-using Doozy.Runtime.Mody;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.YamlDesign;
-using Hope.登录服.Common;
-using Hope.登录服.Common.YamlDesign;
-using Hope.登录服.Common.YamlDesign.config;
-using Hope.登录服.技能;
 using Peppermint.DataBinding;
-using Photon.MmoDemo.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

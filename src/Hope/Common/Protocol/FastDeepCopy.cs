@@ -76,5 +76,15 @@ namespace Hope.Common.Protocol
         {
             return copyFunc(tIn,tOut);
         }
+
+        /// <summary>
+        /// Fills tOut with the items of tIn: the copy gets a list of its own holding the same items.
+        /// </summary>
+        public static List<T> CopyList(List<T> tIn, List<T> tOut)
+        {
+            tOut.Clear();
+            tOut.AddRange(tIn);
+            return tOut;
+        }
     }
 }
