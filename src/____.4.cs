@@ -12,6 +12,7 @@ using UnityEngine.Networking;
 public class 读取配置 : MonoBehaviour
 {
     public int Id;
+    public string Url = "https://www.config-server.example/api/config/read?id=";
     private UIButton _button;
     private void Awake()
     {
@@ -37,7 +38,7 @@ public class 读取配置 : MonoBehaviour
 
     private IEnumerator LoadConfig()
     {
-        var url = "https://www.config-server.example/api/config/read?id=" + Id;
+        var url = Url + Id;
         var webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
 
