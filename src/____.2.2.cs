@@ -36,6 +36,10 @@ public class 排行视图 : BaseViewModel<排行视图>
             Debug.LogFormat("排行" + items.Count);
             foreach (Dictionary<byte, object> item in items)
             {
+                GameUtils.TryReadDic(item, 1, out int 名次);
+                GameUtils.TryReadDic(item, 3, out string 名字);
+                GameUtils.TryReadDic(item, 4, out int 层数);
+                ItemList.Add(new ItemViewModel { 名字 = 名字, 名次 = 名次, 层数 = 层数 });
             }
         }
     }
