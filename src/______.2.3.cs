@@ -221,7 +221,7 @@ public partial class  游戏登录视图 : BaseViewModel<游戏登录视图>
         刷新登录信息();
         StartCoroutine(GetUserInfo(accessToken));
 
-        StartCoroutine(NetworkFactory.SendHttpGet("http://www.dalravan.example/api/user/update/channel?user_id=" + GameManager.UserId.ToString() + "&source=" + JavaManager.ChannelType, "快速创建角色失败,请稍后再试", (str) =>
+        StartCoroutine(NetworkFactory.SendHttpGet(JavaManager.ApiHost + "/api/user/update/channel?user_id=" + GameManager.UserId.ToString() + "&source=" + JavaManager.ChannelType, "快速创建角色失败,请稍后再试", (str) =>
          {
          }));
     }

@@ -22,7 +22,7 @@ public class SessionTests
         Assert.Equal((10001, "stand-in-token-10001", "测试玩家"), (GameManager.UserId, GameManager.Token, PlayerPrefs.GetString("Nickname")));
         Assert.Equal(Server.GamePort.ToString(), PlayerPrefs.GetString("server_id"));
         Assert.Equal((12, 20001), (Get("顶部角色信息视图.等级"), GameManager.PlayerId));
-        Sent("[game] Auth 1=10001 2=stand-in-token-10001", "[game] EnterGame 1=0");
+        Sent("[game] Auth 1=10001 2=stand-in-token-10001", "[game] EnterGame 1=0", "[api] GET /api/user/update/channel?user_id=10001&source=official");
     }
 
     [Fact]

@@ -240,6 +240,9 @@ public class StandInServer
                 else if (expected == null || (string)form["code"] != expected || mobile != (string)user["mobile"]) Reply(context, 422, Invalid("验证码错误"));
                 else Reply(context, 200, SignedIn());
                 return;
+            case "/api/user/update/channel":
+                Reply(context, 200, new { data = new { attributes = new { user_id = context.Request.QueryString["user_id"], source = context.Request.QueryString["source"] } } });
+                return;
             case "/api/config/read":
                 Reply(context, 200, Data["config"]?[context.Request.QueryString["id"] ?? ""]?.ToString() ?? "null");
                 return;
