@@ -51,6 +51,12 @@ public static class Harness
         Until(() => "成功进入游戏".Equals(Get("游戏登录视图.网络状态")));
     }
 
+    /// <summary>How many lines the stand-in servers printed with the text.</summary>
+    public static int Requests(string text)
+    {
+        lock (Server.Log) return Server.Log.Count(l => l.Contains(text));
+    }
+
     /// <summary>Waits until the stand-in game server has printed each text.</summary>
     public static void Sent(params string[] texts)
     {

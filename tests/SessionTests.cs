@@ -160,11 +160,11 @@ public class SessionTests
         EnterGame();
         Do("pause");
         PlayerLoop.Run(10.5);
-        Assert.Single(Server.Log, l => l.Contains("网络延迟时间变化"));
-        Assert.Single(Server.Log, l => l.Contains("切换游戏画面"));
+        Assert.Equal(1, Requests("网络延迟时间变化"));
+        Assert.Equal(1, Requests("切换游戏画面"));
         Do("resume");
-        Until(() => Server.Log.Count(l => l.Contains("切换游戏画面")) == 2);
-        Until(() => Server.Log.Count(l => l.Contains("网络延迟时间变化")) == 2, 11);
+        Until(() => Requests("切换游戏画面") == 2);
+        Until(() => Requests("网络延迟时间变化") == 2, 11);
     }
 
     [Fact]
@@ -213,13 +213,13 @@ public class SessionTests
         NetworkFactory.Instance.Disconnect();
         Until(() => true.Equals(Get("网络重连视图.isVisible")));
         Until(() => false.Equals(Get("网络重连视图.isVisible")) && "成功进入游戏".Equals(Get("游戏登录视图.网络状态")));
-        Assert.Equal(2, Server.Log.Count(l => l.StartsWith("[game] Auth")));
+        Assert.Equal(2, Requests("[game] Auth"));
 
         Do("click 发送信号");
         Until(() => NetworkFactory.StatusCode == StatusCode.Disconnect);
         PlayerLoop.Run(2.5);
         Assert.Equal(false, Get("网络重连视图.isVisible"));
-        Assert.Equal(2, Server.Log.Count(l => l.StartsWith("[game] Auth")));
+        Assert.Equal(2, Requests("[game] Auth"));
     }
 
     [Fact]
