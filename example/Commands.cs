@@ -121,9 +121,9 @@ public static class Commands
         var target = owner;
         if (owner is GameObject go)
         {
-            target = go.GetComponents().FirstOrDefault(c => c.GetType().GetMethod(last, Members) != null || c.GetType().GetMember(last, Members).Any());
+            target = go.GetComponents().FirstOrDefault(c => c.GetType().GetMember(last, Members).Any());
         }
-        var method = target?.GetType().GetMethod(last, Members);
+        var method = target?.GetType().GetMethods(Members).FirstOrDefault(m => m.Name == last && m.GetParameters().Length == args.Length);
         if (method != null)
         {
             var parameters = method.GetParameters();

@@ -37,7 +37,7 @@ namespace Hope.Common.Protocol
 
         const byte IntTag = 1;
 
-        public static readonly Dictionary<Type, CustomTypeCodes> RegisteredTypes = new Dictionary<Type, CustomTypeCodes>();
+        private static readonly Dictionary<Type, CustomTypeCodes> RegisteredTypes = new Dictionary<Type, CustomTypeCodes>();
 
         public static void registType<T>(CustomTypeCodes code)
         {
