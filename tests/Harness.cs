@@ -39,8 +39,8 @@ public static class Harness
         Start($"http://127.0.0.1:{Server.ApiPort}", $"127.0.0.1:{Server.GamePort}");
     }
 
-    /// <summary>A signed-in player presses start and enters the game on the stand-in server.</summary>
-    public static void EnterGame()
+    /// <summary>A signed-in, verified player who agreed to the privacy policy presses start.</summary>
+    public static void PressStart()
     {
         PlayerPrefs.SetInt("UserId", 10001);
         PlayerPrefs.SetString("Token", "stand-in-token-10001");
@@ -48,6 +48,12 @@ public static class Harness
         PlayerPrefs.SetString("server_url", "127.0.0.1");
         PlayerPrefs.SetString("server_id", Server.GamePort.ToString());
         Do("set 游戏登录视图.同意隐私政策 true", "click 游戏登录视图.开始游戏按钮");
+    }
+
+    /// <summary>PressStart, then waits until the player is in the game on the stand-in server.</summary>
+    public static void EnterGame()
+    {
+        PressStart();
         Until(() => "成功进入游戏".Equals(Get("游戏登录视图.网络状态")));
     }
 

@@ -78,11 +78,7 @@ public class SessionTests
         Online();
         Server.Data["game"]["Auth"][0]["return"] = returnCode;
         Server.Data["game"]["Auth"][0]["message"] = message;
-        PlayerPrefs.SetInt("UserId", 10001);
-        PlayerPrefs.SetInt("china_ok", 1);
-        PlayerPrefs.SetString("server_url", "127.0.0.1");
-        PlayerPrefs.SetString("server_id", Server.GamePort.ToString());
-        Do("set 游戏登录视图.同意隐私政策 true", "click 游戏登录视图.开始游戏按钮");
+        PressStart();
         Until(() => NetworkFactory.StatusCode == StatusCode.Disconnect || GameManager.GameStarted);
     }
 
@@ -114,11 +110,7 @@ public class SessionTests
         Server.Data["game"]["EnterGame"][0]["params"]["7"] = inCopy;
         if (parameters != null) Server.Data["game"]["EnterGame"][0]["params"] = parameters;
         Server.Data["game"]["EnterGame"][0]["message"] = "服务器繁忙";
-        PlayerPrefs.SetInt("UserId", 10001);
-        PlayerPrefs.SetInt("china_ok", 1);
-        PlayerPrefs.SetString("server_url", "127.0.0.1");
-        PlayerPrefs.SetString("server_id", Server.GamePort.ToString());
-        Do("set 游戏登录视图.同意隐私政策 true", "click 游戏登录视图.开始游戏按钮");
+        PressStart();
         Sent("[game] EnterGame");
     }
 
