@@ -108,7 +108,7 @@ public static class Harness
 
     public static object Get(string path) => Commands.Resolve(path);
 
-    public static bool Saw(string text)
+    public static bool Printed(string text)
     {
         lock (Lines) return Lines.Any(l => l != null && l.Contains(text));
     }
@@ -121,6 +121,6 @@ public static class Harness
 
     public static void Saw(params string[] texts)
     {
-        foreach (var t in texts) Until(() => Saw(t));
+        foreach (var t in texts) Until(() => Printed(t));
     }
 }

@@ -280,12 +280,12 @@ public class ScreenTests
         Assert.Equal(("黄巾之乱", "首领", 1, 30), (Get("首页视图.活动列表.0.名字"), Get("首页视图.活动列表.0.类型"), Get("首页视图.活动列表.0.最低等级"), Get("首页视图.活动列表.0.最高等级")));
         Sent("[game] 游戏登录");
         Do("click 首页视图.活动列表.0.按钮");
-        Assert.True(Saw("[signal] 加载节点/副本活动"));
+        Assert.True(Printed("[signal] 加载节点/副本活动"));
         Sent("[game] 洪荒_挑战boss 1=1");
         Until(() => Count("副本活动视图.ItemList") == 2);
         Assert.Equal(("张角", "黄巾之乱", 10), (Get("副本活动视图.ItemList.0.名字"), Get("副本活动视图.ItemList.0.分类"), Get("副本活动视图.ItemList.0.等级")));
         Do("click 副本活动视图.ItemList.0.按钮");
-        Assert.True(Saw("[signal] 加载节点/战斗"));
+        Assert.True(Printed("[signal] 加载节点/战斗"));
         Sent("[game] 戒备 1=101");
         Until(() => "张角".Equals(Get("战斗视图.怪物名字")));
         Assert.Equal(("黄巾之乱", 10, true, false), (Get("战斗视图.副本名字"), Get("战斗视图.怪物等级"), Get("战斗视图.挑战"), Get("战斗视图.连续战斗中")));

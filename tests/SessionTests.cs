@@ -66,10 +66,10 @@ public class SessionTests
         JavaManager.ChannelType = "TapTap_cn";
         Do("click 游戏登录视图.开始游戏按钮");
         JavaManager.ChannelType = "official";
-        Assert.True(Saw("thirdLogin(TapTap)"));
+        Assert.True(Printed("thirdLogin(TapTap)"));
         PlayerPrefs.SetInt("UserId", 10001);
         Do("click 游戏登录视图.开始游戏按钮");
-        Assert.True(Saw("fcm(, 10001)"));
+        Assert.True(Printed("fcm(, 10001)"));
         EnterGame();
     }
 
@@ -131,7 +131,7 @@ public class SessionTests
         Until(() => GameManager.GameStarted);
         Assert.Equal((20001, "测试玩家", 1, 12), (GameManager.PlayerId, GameManager.PlayerName, GameManager.CharacterId, Get("顶部角色信息视图.等级")));
         Assert.Equal(GameManager.ClientDisconnectReason.未知原因, GameManager.DisconnectReason);
-        Assert.True(Saw("[signal] 加载节点/战斗") && Saw("showToast(成功进入游戏, 1)"));
+        Assert.True(Printed("[signal] 加载节点/战斗") && Printed("showToast(成功进入游戏, 1)"));
         Sent("[game] 网络延迟时间变化 1=1", "[game] 可见在线玩家", "[game] 切换游戏画面");
     }
 
@@ -142,7 +142,7 @@ public class SessionTests
         EnterGame();
         Push("PlayerCreate");
         Sent("[game] EnterGame 1=20002");
-        Assert.True(Saw("创建了新的角色:20002"));
+        Assert.True(Printed("创建了新的角色:20002"));
     }
 
     [Fact]
@@ -223,13 +223,13 @@ public class SessionTests
         Sent("[game] Logout");
         GameManager.Instance.GoHome();
         Until(() => NetworkFactory.StatusCode == StatusCode.Disconnect);
-        Assert.False(Saw("[scene] PortraitLevel1"));
+        Assert.False(Printed("[scene] PortraitLevel1"));
 
         Online();
         EnterGame();
         GameManager.DisconnectReason = GameManager.ClientDisconnectReason.主动退出;
         GameManager.Instance.GoHome();
-        Assert.True(Saw("[scene] PortraitLevel1"));
+        Assert.True(Printed("[scene] PortraitLevel1"));
     }
 
     [Fact]

@@ -60,12 +60,12 @@ public class StartTests
         Start(game: "127.0.0.1:5999");
         PlayerPrefs.SetInt("UserId", 30);
         Do("click 游戏登录视图.切换服务器");
-        Assert.False(Saw("showToast"));
+        Assert.False(Printed("showToast"));
         PlayerPrefs.SetInt("UserId", 153255);
         Do("click 游戏登录视图.切换服务器");
-        Assert.True(Saw("showToast(127.0.0.1:5999, 1)"));
+        Assert.True(Printed("showToast(127.0.0.1:5999, 1)"));
         Do("click 游戏登录视图.切换服务器");
-        Assert.True(Saw("showToast(app1:, 1)"));
+        Assert.True(Printed("showToast(app1:, 1)"));
     }
 
     [Fact]
@@ -100,9 +100,9 @@ public class StartTests
         GameManager.GameStarted = true;
         Do("set 发送信号.最低等级 10", "set 顶部角色信息视图.等级 9", "click 发送信号");
         Assert.Equal("10级后开启", Get("小提示视图.Message"));
-        Assert.False(Saw("[signal] 功能/退出游戏"));
+        Assert.False(Printed("[signal] 功能/退出游戏"));
         Do("set 顶部角色信息视图.等级 10", "click 发送信号");
-        Assert.True(Saw("[signal] 功能/退出游戏"));
+        Assert.True(Printed("[signal] 功能/退出游戏"));
         Assert.False(GameManager.GameStarted);
     }
 
@@ -111,7 +111,7 @@ public class StartTests
     {
         Start();
         Do("click OpenTapTapApp");
-        Assert.True(Saw("updateOtherApp(stand-in-app, https://www.taptap.example/app/stand-in-app)"));
+        Assert.True(Printed("updateOtherApp(stand-in-app, https://www.taptap.example/app/stand-in-app)"));
         Assert.Equal(true, Get("红点控制器.RedItem.activeSelf"));
         Do("click 红点控制器");
         Assert.Equal(false, Get("红点控制器.RedItem.activeSelf"));
