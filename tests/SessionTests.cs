@@ -167,8 +167,8 @@ public class SessionTests
         Push("OpenMessagePop");
         Until(() => 战斗视图.MessageCache.Any(m => m.EndsWith("玩家甲击败了首领")));
         Assert.Equal("玩家甲击败了首领", ((冒泡消息视图.MessageViewModel)Get("冒泡消息视图.ItemViewModel.0")).Content);
-        Push("SendSignal");
-        Saw("[signal] 加载节点/首页");
+        Push("SendSignal", JArray.Parse("[{\"event\": \"SendSignal\", \"params\": {\"1\": \"加载节点\", \"2\": \"商城\"}}]"));
+        Saw("[signal] 加载节点/商城");
         Push("打开浏览器");
         Saw("[url] https://www.dalravan.example/news");
         Push("打开QQ群");
