@@ -118,12 +118,8 @@ public static class Commands
             return;
         }
         var (owner, last) = Split(path);
-        var target = owner;
-        if (owner is GameObject go)
-        {
-            target = go.GetComponents().FirstOrDefault(c => c.GetType().GetMember(last, Members).Any());
-        }
-        var method = target?.GetType().GetMethods(Members).FirstOrDefault(m => m.Name == last && m.GetParameters().Length == args.Length);
+        var target = Owner(owner, Member(owner, last));
+        var method = target.GetType().GetMethods(Members).FirstOrDefault(m => m.Name == last && m.GetParameters().Length == args.Length);
         if (method != null)
         {
             var parameters = method.GetParameters();
