@@ -57,6 +57,13 @@ public static class Harness
         Until(() => "成功进入游戏".Equals(Get("游戏登录视图.网络状态")));
     }
 
+    /// <summary>Online, then EnterGame.</summary>
+    public static void InGame()
+    {
+        Online();
+        EnterGame();
+    }
+
     /// <summary>How many lines the stand-in servers printed with the text.</summary>
     public static int Requests(string text)
     {

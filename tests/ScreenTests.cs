@@ -10,12 +10,6 @@ public class ScreenTests
 {
     const string Id = "65b0000000000000000000";
 
-    static void InGame()
-    {
-        Online();
-        EnterGame();
-    }
-
     static int Count(string path) => ((IList)Get(path)).Count;
 
     static void Shows(string view, string list, int rows)

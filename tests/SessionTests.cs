@@ -138,8 +138,7 @@ public class SessionTests
     [Fact]
     public void CreatedCharacterEntersTheGame()
     {
-        Online();
-        EnterGame();
+        InGame();
         Push("PlayerCreate");
         Sent("[game] EnterGame 1=20002");
         Assert.True(Printed("创建了新的角色:20002"));
@@ -148,8 +147,7 @@ public class SessionTests
     [Fact]
     public void HeartbeatWaitsWhilePausedAndResumeSwitchesScreen()
     {
-        Online();
-        EnterGame();
+        InGame();
         Do("pause");
         PlayerLoop.Run(10.5);
         Assert.Equal(1, Requests("网络延迟时间变化"));
@@ -162,8 +160,7 @@ public class SessionTests
     [Fact]
     public void ServerEventsReachTheirScreens()
     {
-        Online();
-        EnterGame();
+        InGame();
         Push("OpenMessagePop");
         Until(() => 战斗视图.MessageCache.Any(m => m.EndsWith("玩家甲击败了首领")));
         Assert.Equal("玩家甲击败了首领", ((冒泡消息视图.MessageViewModel)Get("冒泡消息视图.ItemViewModel.0")).Content);
@@ -200,8 +197,7 @@ public class SessionTests
     [Fact]
     public void ReconnectsUntilBackInGameAndStopsOnExit()
     {
-        Online();
-        EnterGame();
+        InGame();
         NetworkFactory.Instance.Disconnect();
         Until(() => true.Equals(Get("网络重连视图.isVisible")));
         Until(() => false.Equals(Get("网络重连视图.isVisible")) && "成功进入游戏".Equals(Get("游戏登录视图.网络状态")));
@@ -217,16 +213,14 @@ public class SessionTests
     [Fact]
     public void LogoutAndGoHome()
     {
-        Online();
-        EnterGame();
+        InGame();
         GameManager.Instance.Logout();
         Sent("[game] Logout");
         GameManager.Instance.GoHome();
         Until(() => NetworkFactory.StatusCode == StatusCode.Disconnect);
         Assert.False(Printed("[scene] PortraitLevel1"));
 
-        Online();
-        EnterGame();
+        InGame();
         GameManager.DisconnectReason = GameManager.ClientDisconnectReason.主动退出;
         GameManager.Instance.GoHome();
         Assert.True(Printed("[scene] PortraitLevel1"));
