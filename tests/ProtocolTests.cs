@@ -84,14 +84,15 @@ public class ProtocolTests
         public int Level { get; set; }
         public List<IntItem> Gains { get; set; }
         public CreatureAttribute Attribute { get; set; }
+        public DateTime Born { get; set; }
     }
 
     [Fact]
     public void FastDeepCopyCopiesValuesListsAndObjects()
     {
-        var from = new Hero { Name = "a", Level = 3, Gains = new List<IntItem> { new IntItem { Id = 1, V = 5 } }, Attribute = new CreatureAttribute { Hp = 8 } };
+        var from = new Hero { Name = "a", Level = 3, Gains = new List<IntItem> { new IntItem { Id = 1, V = 5 } }, Attribute = new CreatureAttribute { Hp = 8 }, Born = new DateTime(2026, 12, 18) };
         var to = FastDeepCopy<Hero>.CopyObject(from, new Hero());
-        Assert.Equal(("a", 3, 5, 8), (to.Name, to.Level, to.Gains.Single().V, to.Attribute.Hp));
+        Assert.Equal(("a", 3, 5, 8, from.Born), (to.Name, to.Level, to.Gains.Single().V, to.Attribute.Hp, to.Born));
         Assert.NotSame(from.Gains, to.Gains);
         Assert.NotSame(from.Attribute, to.Attribute);
         to.Gains.Clear();
@@ -111,10 +112,12 @@ public class ProtocolTests
         Assert.Equal("5技能书", CommonTools.GetAnimalSpellBookName(Enumerable.Repeat(Spell(4), 5).ToList()));
         Assert.Equal("1转技能书", CommonTools.GetPlayerSpellBookName(Enumerable.Repeat(Spell(4), 4).ToList()));
         Assert.Equal("a b", CommonTools.RemoveHTMLTags("<b>a</b><script>x</script>b"));
-        CommonTools.MidStrEx_New("前[链接]后", "\\[", "\\]", out var full, out var link);
+        CommonTools.MidStrEx_New("前[链接]后", "[", "]", out var full, out var link);
         Assert.Equal("链接", link);
         Assert.Equal(new HashSet<EquipmentStyle>(), CommonTools.ReadStyles("x|y"));
         Assert.Equal(DayOfWeek.Monday, CommonTools.WeekStartTime.DayOfWeek);
+        Assert.Equal(2, CommonTools.获取绝对天数差(new DateTime(2026, 12, 31), new DateTime(2027, 1, 2)));
+        Assert.Equal(2, CommonTools.获取绝对天数差(new DateTime(2027, 1, 1), new DateTime(2027, 1, 3)));
     }
 
     public class Profile

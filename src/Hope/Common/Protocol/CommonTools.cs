@@ -111,9 +111,7 @@ namespace Hope.Common.Protocol
         }
         public static int 获取绝对天数差(DateTime t1, DateTime t2)
         {
-            var gc = new GregorianCalendar();
-
-            int result = gc.GetDayOfYear(t1) - gc.GetDayOfYear(t2);
+            int result = Math.Abs((t1.Date - t2.Date).Days);
 
             return result;
         }
@@ -246,13 +244,13 @@ namespace Hope.Common.Protocol
             sourse = RemoveHTMLTags(sourse);
             sourse = sourse.Replace(" ", "");
 
-            string reg = "(?<=(" + startstr + "))[.\\s\\S]*?(?=(" + endstr + "))";
+            string reg = "(?<=(" + Regex.Escape(startstr) + "))[.\\s\\S]*?(?=(" + Regex.Escape(endstr) + "))";
 
             Regex rg = new Regex(reg, RegexOptions.Multiline | RegexOptions.Singleline);
             linkStr = rg.Match(sourse).Value;
 
 
-            string pattern = "(?<=" + startstr + ").*?(?=" + endstr + ")";
+            string pattern = "(?<=" + Regex.Escape(startstr) + ").*?(?=" + Regex.Escape(endstr) + ")";
             fullStr = Regex.Replace(sourse, pattern, "", RegexOptions.IgnoreCase);
             fullStr = fullStr.Replace(startstr, "");
         }

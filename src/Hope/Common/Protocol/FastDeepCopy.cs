@@ -25,7 +25,7 @@ namespace Hope.Common.Protocol
 
                     var exp = Expression.Property(x, property);
                     var exp2 = Expression.Property(y, property);
-                    if (p.PropertyType.IsPrimitive || p.PropertyType.Equals(typeof(string)) || p.PropertyType.IsEnum || p.PropertyType == typeof(MongoDB.Bson.ObjectId))
+                    if (p.PropertyType.IsPrimitive || p.PropertyType.Equals(typeof(string)) || p.PropertyType.IsEnum || p.PropertyType == typeof(MongoDB.Bson.ObjectId) || p.PropertyType.IsValueType)
                     {
                         var assign = Expression.Assign(exp2, exp);
                         list.Add(assign);

@@ -98,7 +98,7 @@ namespace Hope.Common.Protocol
                         continue;
                     }
                     var code = Debuger.debugMode ? count : NetworkDataMember.Code;
-                    if (p.PropertyType.GetInterfaces().FirstOrDefault(i=>i == typeof(IList)) != null)
+                    if (p.PropertyType.IsGenericType && p.PropertyType.GetInterfaces().FirstOrDefault(i=>i == typeof(IList)) != null)
                     {
                         var type = p.PropertyType.GetGenericArguments()[0];
                         var assign = Expression.Assign(Expression.Property(x, p.Name), Expression.New(p.PropertyType));

@@ -40,7 +40,7 @@ namespace Hope.Common.Protocol
                 // order.
                 tag++;
                 var attribute = property.GetCustomAttribute(typeof(NetworkDataMemberAttribute)) as NetworkDataMemberAttribute;
-                if (attribute != null || Debuger.debugMode)
+                if ((attribute != null || Debuger.debugMode) && attribute?.Ignore != true)
                 {
                     // Each included property gets one empty slot in the result array, added before
                     // its call is built. buffers.Count - 1 below therefore points at this
@@ -154,13 +154,13 @@ namespace Hope.Common.Protocol
             {
                 tag++;
                 var attribute = property.GetCustomAttribute(typeof(NetworkDataMemberAttribute)) as NetworkDataMemberAttribute;
-                if (attribute != null || Debuger.debugMode)
+                if ((attribute != null || Debuger.debugMode) && attribute?.Ignore != true)
                 {
                     byte code = Debuger.debugMode ? tag : attribute.Code;
                     MemberExpression target = Expression.Property(paramX, typeof(T).GetProperty(property.Name));
-                    // Any property implementing IList is read by its first generic argument as the
-                    // element type.
-                    if (property.PropertyType.GetInterfaces().FirstOrDefault(p => p == typeof(IList)) != null)
+                    // Any generic property implementing IList is read by its first generic argument as
+                    // the element type.
+                    if (property.PropertyType.IsGenericType && property.PropertyType.GetInterfaces().FirstOrDefault(p => p == typeof(IList)) != null)
                     {
                         MethodInfo info = typeof(HopeProtocol).GetMethods().FirstOrDefault(p => p.Name == "ConvertList")
                             .MakeGenericMethod(property.PropertyType.GetGenericArguments()[0]);
