@@ -242,7 +242,7 @@ public class GameManager : MonoBehaviour
         // Parameter 1 must be a boxed string. A different type throws InvalidCastException here,
         // because this is a direct cast and not TryReadDic.
         string message = (string) response.Parameters[1];
-        Debug.LogFormat($"message pop is {message}");
+        Debug.Log($"message pop is {message}");
         战斗视图.MessageCache.Add($"<color=red>【系统消息】</color>{message}");
     }
 
@@ -632,7 +632,7 @@ public class GameManager : MonoBehaviour
         // Cleared so that a later disconnect does not reuse an earlier reason.
         DisconnectReason = ClientDisconnectReason.未知原因;
 
-        Debug.LogFormat($"成功进入游戏:{playerId},{Name},{serverId}");
+        Debug.Log($"成功进入游戏:{playerId},{Name},{serverId}");
 
 
         BaseViewModel<游戏登录视图>.Instance.网络状态 = "成功进入游戏";

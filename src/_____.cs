@@ -8,7 +8,7 @@ public class 礼包码兑换 : MonoBehaviour
 
     public void 兑换礼包()
     {
-        Debug.LogFormat("开始兑换:" + _Input.text);
+        Debug.Log("开始兑换:" + _Input.text);
         NetworkFactory.SendOperationEvent(OperationEventCode.兑换礼包, _Input.text);
     }
 }

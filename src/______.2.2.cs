@@ -137,7 +137,7 @@ public class 广告界面视图 : BaseViewModel<广告界面视图>
             });
 
             ItemList.Add(vm);
-            Debug.LogFormat("--- 广告="+vm.Name);
+            Debug.Log("--- 广告="+vm.Name);
         }
         if (isMonthValid)   // 包月有效、大于当前日期
         {

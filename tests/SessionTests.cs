@@ -127,9 +127,9 @@ public class SessionTests
         Saw("进入游戏失败 : 服务器繁忙");
         Assert.False(GameManager.GameStarted);
 
-        EnterGameAnswers("Ok", inCopy: true);
+        EnterGameAnswers("Ok", parameters: JObject.Parse("{\"1\": {\"ObjectId\": \"65a000000000000000000001\"}, \"2\": {\"byte\": 1}, \"3\": \"{测试玩家}\", \"4\": 20001, \"5\": 1, \"7\": true, \"8\": 12}"));
         Until(() => GameManager.GameStarted);
-        Assert.Equal((20001, "测试玩家", 1, 12), (GameManager.PlayerId, GameManager.PlayerName, GameManager.CharacterId, Get("顶部角色信息视图.等级")));
+        Assert.Equal((20001, "{测试玩家}", 1, 12), (GameManager.PlayerId, GameManager.PlayerName, GameManager.CharacterId, Get("顶部角色信息视图.等级")));
         Assert.Equal(GameManager.ClientDisconnectReason.未知原因, GameManager.DisconnectReason);
         Assert.True(Printed("[signal] 加载节点/战斗") && Printed("showToast(成功进入游戏, 1)"));
         Sent("[game] 网络延迟时间变化 1=1", "[game] 可见在线玩家", "[game] 切换游戏画面");

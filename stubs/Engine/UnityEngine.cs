@@ -349,7 +349,8 @@ namespace UnityEngine
         /// <summary>Where every log line goes; the console unless the start or a test says otherwise.</summary>
         public static Action<string> Output = Console.WriteLine;
 
-        static string Format(string format, object[] args) => args == null || args.Length == 0 ? format : string.Format(format, args);
+        // The format is always parsed, as Unity's LogFormat does, even with no arguments.
+        static string Format(string format, object[] args) => args == null ? format : string.Format(format, args);
 
         public static void Log(object message) => Output(message?.ToString());
         public static void Log(object message, Object context) => Log(message);
