@@ -454,7 +454,7 @@ public class 装备视图 :BaseViewModel< 装备视图 >
                 vm?.Update(dic);
             }
         }
-        Debug.LogFormat("On洪荒_装备_已装备列表:" + list.Count);
+        Debug.LogFormat("On洪荒_装备_已装备列表:" + list?.Count);
     }
     /// <summary>
     /// 收到未装备列表的通知

@@ -219,6 +219,9 @@ public class ScreenTests
         Assert.Equal(false, Get("装备详情视图.isVisible"));
         Until(() => "铁剑".Equals(Get("装备视图.武器.名字")));
         Until(() => "青铜剑".Equals(Get("装备视图.ItemList.1.名字")));
+        Push("洪荒_装备_已装备列表", JArray.Parse("[{\"sub\": \"洪荒_装备_已装备列表\"}]"));
+        Until(() => "无".Equals(Get("装备视图.武器.名字")));
+        Assert.False(Printed("NullReferenceException"));
     }
 
     [Fact]
