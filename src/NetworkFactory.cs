@@ -462,10 +462,10 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
         discuzRequestObject.data = new DiscuzRequestObject.Data();
         discuzRequestObject.data.attributes = data;
 
-        var body = Encoding.Default.GetBytes(JsonConvert.SerializeObject(discuzRequestObject));
+        var body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(discuzRequestObject));
         var url = JavaManager.ApiHost + "/api/" + route;
         Debug.LogFormat("post url=" + url);
-        var webRequest = new UnityWebRequest(url, "POST");
+        using var webRequest = new UnityWebRequest(url, "POST");
         webRequest.uploadHandler = new UploadHandlerRaw(body);
         webRequest.downloadHandler = new DownloadHandlerBuffer();
         webRequest.SetRequestHeader("Content-Type", "application/json");
@@ -478,7 +478,7 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
     {
         var url = route;
         Debug.LogFormat("Get URL: " + url);
-        var webRequest = UnityWebRequest.Get(url);
+        using var webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
         PostRequest(webRequest, defaultErrorMessage, callback);
     }

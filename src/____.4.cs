@@ -39,7 +39,7 @@ public class 读取配置 : MonoBehaviour
     private IEnumerator LoadConfig()
     {
         var url = Url + Id;
-        var webRequest = UnityWebRequest.Get(url);
+        using var webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
 
         if (webRequest.isHttpError || webRequest.isNetworkError)

@@ -200,8 +200,12 @@ public partial class  游戏登录视图 : BaseViewModel<游戏登录视图>
             {
             }
             Version = "版本号:" + JavaManager.VersionCode.ToString() + $"（{text}）";
-            Addressables.Release(asyncHandler);
         }
+        else
+        {
+            JavaManager.Instance.ShowToast("获取版本号失败", 1);
+        }
+        Addressables.Release(asyncHandler);
     }
 
     /// <summary>
@@ -234,7 +238,7 @@ public partial class  游戏登录视图 : BaseViewModel<游戏登录视图>
     {
         string url = JavaManager.ApiHost + "/api/" + GameManager.Instance.ProdServerApi;
         Debug.Log("------GetUserInfo------" + url);
-        UnityWebRequest webRequestUser = UnityWebRequest.Get(url);
+        using UnityWebRequest webRequestUser = UnityWebRequest.Get(url);
         webRequestUser.SetRequestHeader("Authorization", "Bearer " + access_token);
         webRequestUser.SetRequestHeader("Accept", "application/json");
         yield return webRequestUser.SendWebRequest();

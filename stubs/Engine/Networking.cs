@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -31,6 +31,13 @@ namespace UnityEngine.Networking
         public bool isHttpError => responseCode >= 400;
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
+
+        /// <summary>Lets go of the handlers, as Unity's request disposes them with itself.</summary>
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
+        }
 
         public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation(Send());
 
