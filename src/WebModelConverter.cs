@@ -24,6 +24,10 @@ public static class WebModelConverter
     {
         var model = JsonConvert.DeserializeObject<ListJsonData<T>>(str);
         var list = new List<T>();
+        if (model?.data == null)
+        {
+            return list;
+        }
         foreach (var jsonItem in model.data)
         {
             list.Add(jsonItem.attributes);

@@ -75,6 +75,7 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
         response.Parameters.TryReadDic(38, out 境界);
         this.角色名 = 角色名;
         等级 = 等级1;
+        PlayerId = playerId;
         this.经验 = 经验;
         this.经验上限 = 经验上限;
         // The division is done in float. For example, 250 / 1000 gives 0.25. If 经验上限 is 0, the
