@@ -100,8 +100,8 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
 
 	private void On货币_更新(EventData response)
 	{
-		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeZalviro.银币, out long 银币1);
-		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeZalviro.唯一元宝, out long 元宝值);
+		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeCode.银币, out long 银币1);
+		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeCode.唯一元宝, out long 元宝值);
 		this.银币 = 银币1;
 		this.元宝 = 元宝值;
 	}
@@ -110,13 +110,13 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
     {
 		this.人物属性列表.Clear();
         
-        if (GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoZalviro.属性, out IList 数组))
+        if (GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoCode.属性, out IList 数组))
         {
             foreach (Dictionary<byte, object> 属性 in 数组)
             {
 	            
-                GameUtils.TryReadDic(属性, (byte) PropertyZalviro.名称, out string name);
-                GameUtils.TryReadDic(属性, (byte) PropertyZalviro.值, out string value);
+                GameUtils.TryReadDic(属性, (byte) PropertyCode.名称, out string name);
+                GameUtils.TryReadDic(属性, (byte) PropertyCode.值, out string value);
 				this.人物属性列表.Add(new GainItemViewModel()
 				{
 					Name = name,
@@ -129,10 +129,10 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
     private void On洪荒_人物信息(EventData response)
 	{
 		Debug.LogFormat("On洪荒_人物信息");
-		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoZalviro.角色名, out string 角色名 );
-		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoZalviro.等级, out int 等级 );
-		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoZalviro.经验, out long 经验 );
-		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoZalviro.升级需要经验, out long 经验上限 );
+		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoCode.角色名, out string 角色名 );
+		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoCode.等级, out int 等级 );
+		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoCode.经验, out long 经验 );
+		 GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoCode.升级需要经验, out long 经验上限 );
 		this.角色名 = 角色名;
 		this.等级 = 等级;
 		this.经验 = 经验;

@@ -73,7 +73,7 @@ public class 冒泡消息视图 : BaseViewModel<冒泡消息视图>
 
 	private void OnOpenMessagePop(EventData eventData)
 	{
-		ShowMessage("{0}", (string)eventData.Parameters[(byte)DataKeyZalviro.Value]);
+		ShowMessage("{0}", (string)eventData.Parameters[(byte)DataKeyCode.Value]);
     }
 	
 	public static void Remove(MessageViewModel vm)

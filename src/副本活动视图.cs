@@ -86,14 +86,14 @@ public class 副本活动视图 : BaseViewModel<副本活动视图>
 	private void On洪荒_怪物列表(EventData response)
 	{
 		this.ItemList.Clear();
-		if (GameUtils.TryReadDic(response.Parameters, (byte)MonsterInfoZalviro.监牢怪物列表, out IList data))
+		if (GameUtils.TryReadDic(response.Parameters, (byte)MonsterInfoCode.监牢怪物列表, out IList data))
 		{
 			foreach (Dictionary<byte, object> k in data)
 			{
-				GameUtils.TryReadDic(k, (byte)MonsterZalviro.UID, out short id);
-				GameUtils.TryReadDic(k, (byte)MonsterZalviro.名, out string 名字);
-				GameUtils.TryReadDic(k, (byte)MonsterZalviro.副本ID, out string 副本ID);
-				GameUtils.TryReadDic(k, (byte)MonsterZalviro.等级, out int 等级);
+				GameUtils.TryReadDic(k, (byte)MonsterCode.UID, out short id);
+				GameUtils.TryReadDic(k, (byte)MonsterCode.名, out string 名字);
+				GameUtils.TryReadDic(k, (byte)MonsterCode.副本ID, out string 副本ID);
+				GameUtils.TryReadDic(k, (byte)MonsterCode.等级, out int 等级);
 				var vm = new ItemViewModel() { Id = id, 分类 = 副本ID, 名字 = 名字, 等级 = 等级 };
 				vm.按钮 = new DelegateCommand( () => { 点击按钮(vm); } );
 				this.ItemList.Add(vm);

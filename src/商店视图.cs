@@ -66,8 +66,8 @@ public class 商店视图 : BaseViewModel<商店视图>
 
 	private void On货币_更新(EventData response)
 	{
-		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeZalviro.银币, out long 银币);
-		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeZalviro.唯一元宝, out long 元宝);
+		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeCode.银币, out long 银币);
+		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeCode.唯一元宝, out long 元宝);
 		this.元宝 = 元宝;
     }
 	public long 元宝
@@ -80,15 +80,15 @@ public class 商店视图 : BaseViewModel<商店视图>
 
     private void On洪荒_商店商品列表(EventData response)
 	{
-		GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoZalviro.商店商品列表, out IList shopItemList);
+		GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoCode.商店商品列表, out IList shopItemList);
 		this.ItemList.Clear();
 		foreach (Dictionary<byte, object> k in shopItemList)
 		{
 			var vm = new ItemViewModel();
-			GameUtils.TryReadDic(k, (byte)ShopItemZalviro.UID, out int id);
-			GameUtils.TryReadDic(k, (byte)ShopItemZalviro.名, out string 名字);
-			GameUtils.TryReadDic(k, (byte)ShopItemZalviro.价格, out int 价格);
-			GameUtils.TryReadDic(k, (byte)ShopItemZalviro.品质, out QualityTypeCode 品质);
+			GameUtils.TryReadDic(k, (byte)ShopItemCode.UID, out int id);
+			GameUtils.TryReadDic(k, (byte)ShopItemCode.名, out string 名字);
+			GameUtils.TryReadDic(k, (byte)ShopItemCode.价格, out int 价格);
+			GameUtils.TryReadDic(k, (byte)ShopItemCode.品质, out QualityTypeCode 品质);
         vm.Id = id;
 			vm.名字 = 名字;
 			vm.价格 = 价格;

@@ -110,23 +110,23 @@ namespace Hope.Common.Code
         OperationEventCode = 255,
     }
 
-    public enum PlayerInfoZalviro : byte { 商店商品列表 = 1, 属性 = 1, 角色名 = 3, 等级 = 5, 经验 = 6, 升级需要经验 = 7 }
+    public enum PlayerInfoCode : byte { 商店商品列表 = 1, 属性 = 1, 角色名 = 3, 等级 = 5, 经验 = 6, 升级需要经验 = 7 }
 
-    public enum PlayerInfoToTheZalviro : byte { 修行列表 = 1 }
+    public enum PlayerInfoToTheCode : byte { 修行列表 = 1 }
 
-    public enum MoneyTypeZalviro : byte { 银币 = 1, 唯一元宝 = 3 }
+    public enum MoneyTypeCode : byte { 银币 = 1, 唯一元宝 = 3 }
 
-    public enum SkillZalviro : byte { Id = 0, 名称 = 3, 等级 = 4, 品质 = 7, 描述 = 10, 升级消耗元宝 = 22, 升级消耗灵石 = 24 }
+    public enum SkillCode : byte { Id = 0, 名称 = 3, 等级 = 4, 品质 = 7, 描述 = 10, 升级消耗元宝 = 22, 升级消耗灵石 = 24 }
 
-    public enum ShopItemZalviro : byte { UID = 0, 名 = 3, 品质 = 7, 价格 = 8 }
+    public enum ShopItemCode : byte { UID = 0, 名 = 3, 品质 = 7, 价格 = 8 }
 
-    public enum PropertyZalviro : byte { 名称 = 1, 值 = 2 }
+    public enum PropertyCode : byte { 名称 = 1, 值 = 2 }
 
-    public enum DataKeyZalviro : byte { Value = 1 }
+    public enum DataKeyCode : byte { Value = 1 }
 
-    public enum MonsterInfoZalviro : byte { 监牢怪物列表 = 1 }
+    public enum MonsterInfoCode : byte { 监牢怪物列表 = 1 }
 
-    public enum MonsterZalviro : byte { UID = 0, 副本ID = 2, 名 = 3, 等级 = 4 }
+    public enum MonsterCode : byte { UID = 0, 副本ID = 2, 名 = 3, 等级 = 4 }
 
     public enum QualityTypeCode : byte { 白色 = 1, 绿色 = 2, 蓝色 = 3, 红色 = 4, 金色 = 5 }
 
