@@ -550,11 +550,11 @@ public class GameManager : MonoBehaviour
     }
 
     //用户创建新角色回调
-    public void OnCreatePlayerResponse(OperationResponse resposne)
+    public void OnCreatePlayerResponse(OperationResponse response)
     {
-        if (resposne.ReturnCode == (short) ReturnCode.Ok)
+        if (response.ReturnCode == (short) ReturnCode.Ok)
         {
-            resposne.Parameters.TryReadDic(1, out Dictionary<byte, object> data);
+            response.Parameters.TryReadDic(1, out Dictionary<byte, object> data);
             PlayerEntity newPlayer = new PlayerEntity();
             NetworkDataContract<PlayerEntity>.Deserialize(data, newPlayer);
             Debug.LogFormat($"创建了新的角色:{newPlayer.PlayerId}");
@@ -562,7 +562,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            Debug.LogFormat("... 创建失败 {0}", resposne.DebugMessage);
+            Debug.LogFormat("... 创建失败 {0}", response.DebugMessage);
         }
     }
 

@@ -496,10 +496,10 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
             if (webRequest.responseCode == 422)
             {
                 var errorStr = webRequest.downloadHandler.text;
-                var stitch = new JsonSerializerSettings();
-                stitch.NullValueHandling = NullValueHandling.Ignore; //ignore null when serializing/deserializing
-                stitch.MissingMemberHandling = MissingMemberHandling.Ignore;
-                var response = JsonConvert.DeserializeObject<Error422Response>(errorStr, stitch);
+                var settings = new JsonSerializerSettings();
+                settings.NullValueHandling = NullValueHandling.Ignore; //ignore null when serializing/deserializing
+                settings.MissingMemberHandling = MissingMemberHandling.Ignore;
+                var response = JsonConvert.DeserializeObject<Error422Response>(errorStr, settings);
                 foreach (var e in response.errors)
                 {
                     Debug.LogErrorFormat("code={0}", e.code);

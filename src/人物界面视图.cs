@@ -100,9 +100,9 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
 
 	private void On货币_更新(EventData response)
 	{
-		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeCode.银币, out long 银币1);
+		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeCode.银币, out long 银币);
 		GameUtils.TryReadDic(response.Parameters, (byte)MoneyTypeCode.唯一元宝, out long 元宝值);
-		this.银币 = 银币1;
+		this.银币 = 银币;
 		this.元宝 = 元宝值;
 	}
 

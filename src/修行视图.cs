@@ -136,15 +136,15 @@ public class 修行视图 : BaseViewModel<修行视图>
 		this.ItemList.Clear();
 		if (GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoToTheCode.修行列表, out IList data))
 		{
-			foreach (Dictionary<byte, object> k in data)
+			foreach (Dictionary<byte, object> item in data)
 			{
-				GameUtils.TryReadDic(k, (byte)SkillCode.Id, out ObjectId id);
-				GameUtils.TryReadDic(k, (byte)SkillCode.名称, out string 名字);
-				GameUtils.TryReadDic(k, (byte)SkillCode.描述, out string 描述);
-				GameUtils.TryReadDic(k, (byte)SkillCode.等级, out int 等级);
-				GameUtils.TryReadDic(k, (byte)SkillCode.品质, out QualityTypeCode 品质);
-                GameUtils.TryReadDic(k, (byte)SkillCode.升级消耗元宝, out int 消耗元宝);
-                GameUtils.TryReadDic(k, (byte)SkillCode.升级消耗灵石, out int 消耗灵石);
+				GameUtils.TryReadDic(item, (byte)SkillCode.Id, out ObjectId id);
+				GameUtils.TryReadDic(item, (byte)SkillCode.名称, out string 名字);
+				GameUtils.TryReadDic(item, (byte)SkillCode.描述, out string 描述);
+				GameUtils.TryReadDic(item, (byte)SkillCode.等级, out int 等级);
+				GameUtils.TryReadDic(item, (byte)SkillCode.品质, out QualityTypeCode 品质);
+                GameUtils.TryReadDic(item, (byte)SkillCode.升级消耗元宝, out int 消耗元宝);
+                GameUtils.TryReadDic(item, (byte)SkillCode.升级消耗灵石, out int 消耗灵石);
 				if (名字 == "法防")
 				{
 					名字 = "血量";

@@ -88,12 +88,12 @@ public class 副本活动视图 : BaseViewModel<副本活动视图>
 		this.ItemList.Clear();
 		if (GameUtils.TryReadDic(response.Parameters, (byte)MonsterInfoCode.监牢怪物列表, out IList data))
 		{
-			foreach (Dictionary<byte, object> k in data)
+			foreach (Dictionary<byte, object> item in data)
 			{
-				GameUtils.TryReadDic(k, (byte)MonsterCode.UID, out short id);
-				GameUtils.TryReadDic(k, (byte)MonsterCode.名, out string 名字);
-				GameUtils.TryReadDic(k, (byte)MonsterCode.副本ID, out string 副本ID);
-				GameUtils.TryReadDic(k, (byte)MonsterCode.等级, out int 等级);
+				GameUtils.TryReadDic(item, (byte)MonsterCode.UID, out short id);
+				GameUtils.TryReadDic(item, (byte)MonsterCode.名, out string 名字);
+				GameUtils.TryReadDic(item, (byte)MonsterCode.副本ID, out string 副本ID);
+				GameUtils.TryReadDic(item, (byte)MonsterCode.等级, out int 等级);
 				var vm = new ItemViewModel() { Id = id, 分类 = 副本ID, 名字 = 名字, 等级 = 等级 };
 				vm.按钮 = new DelegateCommand( () => { 点击按钮(vm); } );
 				this.ItemList.Add(vm);

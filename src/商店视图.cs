@@ -82,13 +82,13 @@ public class 商店视图 : BaseViewModel<商店视图>
 	{
 		GameUtils.TryReadDic(response.Parameters, (byte)PlayerInfoCode.商店商品列表, out IList shopItemList);
 		this.ItemList.Clear();
-		foreach (Dictionary<byte, object> k in shopItemList)
+		foreach (Dictionary<byte, object> item in shopItemList)
 		{
 			var vm = new ItemViewModel();
-			GameUtils.TryReadDic(k, (byte)ShopItemCode.UID, out int id);
-			GameUtils.TryReadDic(k, (byte)ShopItemCode.名, out string 名字);
-			GameUtils.TryReadDic(k, (byte)ShopItemCode.价格, out int 价格);
-			GameUtils.TryReadDic(k, (byte)ShopItemCode.品质, out QualityTypeCode 品质);
+			GameUtils.TryReadDic(item, (byte)ShopItemCode.UID, out int id);
+			GameUtils.TryReadDic(item, (byte)ShopItemCode.名, out string 名字);
+			GameUtils.TryReadDic(item, (byte)ShopItemCode.价格, out int 价格);
+			GameUtils.TryReadDic(item, (byte)ShopItemCode.品质, out QualityTypeCode 品质);
         vm.Id = id;
 			vm.名字 = 名字;
 			vm.价格 = 价格;

@@ -176,15 +176,15 @@ public class 商店详情视图 : BaseViewModel<商店详情视图>
             // Clears the list before refilling so attributes of the previously shown item do not
             // stay. If key 9 is absent, the list stays empty.
             属性列表.Clear();
-            if (GameUtils.TryReadDic(response.Parameters, 9, out System.Collections.IList itemList))
+            if (GameUtils.TryReadDic(response.Parameters, 9, out System.Collections.IList attributeList))
             {
                 // Each entry must be a Dictionary<byte, object> holding key 1 for the name and key
                 // 2 for the value. Any other entry type makes the foreach cast throw
                 // InvalidCastException.
-                foreach (Dictionary<byte, object> list in itemList)
+                foreach (Dictionary<byte, object> attribute in attributeList)
                 {
-                    GameUtils.TryReadDic(list, 1, out string key);
-                    GameUtils.TryReadDic(list, 2, out string value);
+                    GameUtils.TryReadDic(attribute, 1, out string key);
+                    GameUtils.TryReadDic(attribute, 2, out string value);
 
                     属性列表.Add(new 人物界面视图.GainItemViewModel()
                     {

@@ -122,11 +122,11 @@ public class 广告界面视图 : BaseViewModel<广告界面视图>
         
         Debug.LogFormat("--- On广告特权信息=" + itemList.Count);
         ItemList.Clear();
-        foreach (Dictionary<byte, object> list in itemList)
+        foreach (Dictionary<byte, object> item in itemList)
         {
-            GameUtils.TryReadDic(list, 1, out int Id);
-            GameUtils.TryReadDic(list, 2, out string Name);
-            GameUtils.TryReadDic(list, 3, out string 图标地址);
+            GameUtils.TryReadDic(item, 1, out int Id);
+            GameUtils.TryReadDic(item, 2, out string Name);
+            GameUtils.TryReadDic(item, 3, out string 图标地址);
             ItemViewModel vm = new ItemViewModel();
             vm.Id = Id;
             vm.Name = Name;

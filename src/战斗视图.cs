@@ -64,8 +64,8 @@ public class 战斗视图 : BaseViewModel<战斗视图>
         // This local shadows the field. The assignment further down goes through the property, so
         // bindings are notified.
         GameUtils.TryReadDic(response.Parameters, 18, out bool _连续战斗中);
-        GameUtils.TryReadDic(response.Parameters, 20, out bool _Qik挑战);
-        挑战 = _Qik挑战;
+        GameUtils.TryReadDic(response.Parameters, 20, out bool 是否挑战);
+        挑战 = 是否挑战;
         MasterId = 怪物的MasterId;
         怪物名字 = 当前怪物名字;
         怪物等级 = 当前副本中怪物等级;

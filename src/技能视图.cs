@@ -43,15 +43,15 @@ public class 技能视图 : BaseViewModel<技能视图>
         {
             // Each entry must be a Dictionary<byte, object>; any other element type makes the
             // foreach cast throw.
-            foreach (Dictionary<byte, object> a in items)
+            foreach (Dictionary<byte, object> item in items)
             {
-                GameUtils.TryReadDic(a, 0, out ObjectId id);
-                GameUtils.TryReadDic(a, 3, out string 名字);
-                GameUtils.TryReadDic(a, 2, out string 分类);
-                GameUtils.TryReadDic(a, 5, out int 拥有数量);
-                GameUtils.TryReadDic(a, 4, out int 等级);
-                GameUtils.TryReadDic(a, 13, out bool 已激活);
-                GameUtils.TryReadDic(a, 7, out QualityTypeCode 品质);
+                GameUtils.TryReadDic(item, 0, out ObjectId id);
+                GameUtils.TryReadDic(item, 3, out string 名字);
+                GameUtils.TryReadDic(item, 2, out string 分类);
+                GameUtils.TryReadDic(item, 5, out int 拥有数量);
+                GameUtils.TryReadDic(item, 4, out int 等级);
+                GameUtils.TryReadDic(item, 13, out bool 已激活);
+                GameUtils.TryReadDic(item, 7, out QualityTypeCode 品质);
 
                 var vm = new ItemViewModel
                 {

@@ -124,10 +124,10 @@ public class 技能详情视图 : BaseViewModel<技能详情视图>
         {
             // Each entry must be a Dictionary<byte, object>, or the foreach cast throws; both name
             // and value are read as strings.
-            foreach (Dictionary<byte, object> a in baseInfos)
+            foreach (Dictionary<byte, object> attribute in baseInfos)
             {
-                GameUtils.TryReadDic(a, 1, out string name);
-                GameUtils.TryReadDic(a, 2, out string value);
+                GameUtils.TryReadDic(attribute, 1, out string name);
+                GameUtils.TryReadDic(attribute, 2, out string value);
                 属性列表.Add(new 人物界面视图.GainItemViewModel
                 {
                     Name = name,

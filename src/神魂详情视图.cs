@@ -137,11 +137,11 @@ public class 神魂详情视图 : BaseViewModel<神魂详情视图>
             foreach (Dictionary<byte, object> dic in list)
             {
                 dic.TryReadDic<string>((byte)ParameterCode.名字, out var name);
-                dic.TryReadDic<string>((byte)ParameterCode.属性值, out var nval);
+                dic.TryReadDic<string>((byte)ParameterCode.属性值, out var value);
                 属性列表.Add(new 人物界面视图.GainItemViewModel()
                 {
                     Name = name,
-                    GainValue = nval,
+                    GainValue = value,
                 });
             }
         }

@@ -306,14 +306,14 @@ public class 装备详情视图:BaseViewModel<装备详情视图>
             B.TryReadDic(14, out ItemEquipmentType _装备分类);
             B.TryReadDic(4, out int 等级_);
             B.TryReadDic(7, out QualityTypeCode 品质_);
-            B.TryReadDic(0, out ObjectId 身上装备ID);
+            B.TryReadDic(0, out ObjectId 选中装备ID);
             // Key 15 is read only for side B. The lock and unlock commands act on IdB, so only the
             // chosen piece's lock state is tracked.
             B.TryReadDic(15, out bool 是否锁定);
 
             Debug.LogFormat("equipmentTypeB="+ _装备分类.ToString());
 
-            IdB = 身上装备ID;
+            IdB = 选中装备ID;
             名字B = 名称_;
             分类B = _装备分类;
             等级B = 等级_;

@@ -35,9 +35,9 @@ public class 道具视图:BaseViewModel<道具视图>
     private void On洪荒_道具列表(EventData response)
     {
         ItemList.Clear();
-        if (response.Parameters.TryReadDic(1, out IList 装备列表))
+        if (response.Parameters.TryReadDic(1, out IList 道具列表))
         {
-            foreach (Dictionary<byte, object> row in 装备列表)
+            foreach (Dictionary<byte, object> row in 道具列表)
             {
                 row.TryReadDic(0, out ObjectId Id);
                 row.TryReadDic(3, out string 名字);

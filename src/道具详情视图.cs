@@ -144,8 +144,8 @@ public class 道具详情视图:BaseViewModel<道具详情视图>
         response.Parameters.TryReadDic(10, out string 描述_);
         response.Parameters.TryReadDic(5, out int 拥有数量_);
         response.Parameters.TryReadDic(7, out QualityTypeCode 品质_);
-        response.Parameters.TryReadDic(0, out ObjectId 身上装备ID);
-        Id = 身上装备ID;
+        response.Parameters.TryReadDic(0, out ObjectId 道具ID);
+        Id = 道具ID;
         名字 = 名称_;
         描述 = 描述_;
         拥有数量 = 拥有数量_;

@@ -94,12 +94,12 @@ public class 阵法详情视图 : BaseViewModel<阵法详情视图>
         response.Parameters.TryReadDic(3, out 名字);
         string 分类;
         response.Parameters.TryReadDic(2, out 分类);
-        int num;
-        response.Parameters.TryReadDic(4, out num);
+        int 等级;
+        response.Parameters.TryReadDic(4, out 等级);
         bool 是否已装备;
         response.Parameters.TryReadDic(13, out 是否已装备);
-        QualityTypeCode qualityNum;
-        response.Parameters.TryReadDic(7, out qualityNum);
+        QualityTypeCode 品质;
+        response.Parameters.TryReadDic(7, out 品质);
         // The Id sent by the server is copied to the field below. Equip, remove and upgrade then
         // use that Id.
         ObjectId Id;
@@ -122,23 +122,23 @@ public class 阵法详情视图 : BaseViewModel<阵法详情视图>
         this.Id = Id;
         this.名字 = 名字;
         this.分类 = 分类;
-        等级 = num;
+        this.等级 = 等级;
         this.是否已装备 = 是否已装备;
-        颜色 = GameUtils.ToQualityColor(qualityNum);
+        颜色 = GameUtils.ToQualityColor(品质);
         // The list is cleared first so stats from the previous formation never remain. If key 9 is
         // absent, the list stays empty.
         属性列表.Clear();
-        IList peopleDetalInfosSecond;
-        if (response.Parameters.TryReadDic(9, out peopleDetalInfosSecond))
+        IList attributeList;
+        if (response.Parameters.TryReadDic(9, out attributeList))
         {
             // Each entry must be a Dictionary<byte, object>: key 1 holds the stat name and key 2
             // holds its value as a string.
-            foreach (Dictionary<byte, object> allInfo in peopleDetalInfosSecond)
+            foreach (Dictionary<byte, object> attribute in attributeList)
             {
                 string gainName;
-                allInfo.TryReadDic(1, out gainName);
+                attribute.TryReadDic(1, out gainName);
                 string gainValue;
-                allInfo.TryReadDic(2, out gainValue);
+                attribute.TryReadDic(2, out gainValue);
                 var 属性 = new GainItemViewModel();
                 属性.Name = gainName;
                 属性.GainValue = gainValue;

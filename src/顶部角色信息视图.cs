@@ -46,13 +46,13 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
 
     private void On货币_更新(EventData response)
     {
-        long coin;
+        long silver;
         // Silver comes from key 1 and ingots come from key 3.
-        response.Parameters.TryReadDic(1, out coin);
-        long diamonds;
-        response.Parameters.TryReadDic(3, out diamonds);
-        银币 = coin;
-        元宝 = diamonds;
+        response.Parameters.TryReadDic(1, out silver);
+        long ingots;
+        response.Parameters.TryReadDic(3, out ingots);
+        银币 = silver;
+        元宝 = ingots;
     }
 
     /// <summary>
@@ -62,8 +62,8 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
     {
         string 角色名;
         response.Parameters.TryReadDic(3, out 角色名);
-        int 等级1;
-        response.Parameters.TryReadDic(5, out 等级1);
+        int 等级;
+        response.Parameters.TryReadDic(5, out 等级);
         long 经验;
         response.Parameters.TryReadDic(6, out 经验);
         long 经验上限;
@@ -74,7 +74,7 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
         string 境界;
         response.Parameters.TryReadDic(38, out 境界);
         this.角色名 = 角色名;
-        等级 = 等级1;
+        this.等级 = 等级;
         PlayerId = playerId;
         this.经验 = 经验;
         this.经验上限 = 经验上限;

@@ -30,29 +30,29 @@ public class 首页视图 : BaseViewModel<首页视图>
     {
         // The list is rebuilt on every reply. If key 1 is absent, the list is left empty.
         活动列表.Clear();
-        IList peopleDetalInfosSecond;
-        if (response.Parameters.TryReadDic(1, out peopleDetalInfosSecond))
+        IList activityList;
+        if (response.Parameters.TryReadDic(1, out activityList))
         {
-            foreach (Dictionary<byte, object> allInfo in peopleDetalInfosSecond)
+            foreach (Dictionary<byte, object> activity in activityList)
             {
                 short id;
                 // The id is read as a short because ItemViewModel.Id is a short. It is sent as the
                 // only parameter of the boss challenge.
-                allInfo.TryReadDic(0, out id);
+                activity.TryReadDic(0, out id);
                 string 名字;
-                allInfo.TryReadDic(3, out 名字);
+                activity.TryReadDic(3, out 名字);
                 string 类型;
-                allInfo.TryReadDic(1, out 类型);
-                int num;
-                allInfo.TryReadDic(11, out num);
-                int num2;
-                allInfo.TryReadDic(12, out num2);
+                activity.TryReadDic(1, out 类型);
+                int 最低等级;
+                activity.TryReadDic(11, out 最低等级);
+                int 最高等级;
+                activity.TryReadDic(12, out 最高等级);
                 var vm = new ItemViewModel();
                 vm.Id = id;
                 vm.名字 = 名字;
                 vm.类型 = 类型;
-                vm.最低等级 = num;
-                vm.最高等级 = num2;
+                vm.最低等级 = 最低等级;
+                vm.最高等级 = 最高等级;
                 // This replaces the command set in the ItemViewModel constructor, so the
                 // constructor's handler never runs for entries built here. The lambda captures
                 // this iteration's vm.

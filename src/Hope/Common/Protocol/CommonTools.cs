@@ -239,19 +239,19 @@ namespace Hope.Common.Protocol
             return SpellBook;
         }
 
-        public static void MidStrEx_New(string sourse, string startstr, string endstr, out string fullStr, out string linkStr)
+        public static void MidStrEx_New(string source, string startstr, string endstr, out string fullStr, out string linkStr)
         {
-            sourse = RemoveHTMLTags(sourse);
-            sourse = sourse.Replace(" ", "");
+            source = RemoveHTMLTags(source);
+            source = source.Replace(" ", "");
 
             string reg = "(?<=(" + Regex.Escape(startstr) + "))[.\\s\\S]*?(?=(" + Regex.Escape(endstr) + "))";
 
             Regex rg = new Regex(reg, RegexOptions.Multiline | RegexOptions.Singleline);
-            linkStr = rg.Match(sourse).Value;
+            linkStr = rg.Match(source).Value;
 
 
             string pattern = "(?<=" + Regex.Escape(startstr) + ").*?(?=" + Regex.Escape(endstr) + ")";
-            fullStr = Regex.Replace(sourse, pattern, "", RegexOptions.IgnoreCase);
+            fullStr = Regex.Replace(source, pattern, "", RegexOptions.IgnoreCase);
             fullStr = fullStr.Replace(startstr, "");
         }
 
