@@ -476,9 +476,8 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
     public static IEnumerator SendHttpGet(string route, string defaultErrorMessage,
         Action<string> callback)
     {
-        var url = route;
-        Debug.LogFormat("Get URL: " + url);
-        using var webRequest = UnityWebRequest.Get(url);
+        Debug.LogFormat("Get URL: " + route);
+        using var webRequest = UnityWebRequest.Get(route);
         yield return webRequest.SendWebRequest();
         PostRequest(webRequest, defaultErrorMessage, callback);
     }

@@ -101,8 +101,7 @@ public class 广告界面视图 : BaseViewModel<广告界面视图>
     void On福利_加载聚合广告(EventData response)
     {
         GameUtils.TryReadDic(response.Parameters, 1, out string regCode);
-        string adSlotId = GameManager.Instance.AdSlotId;
-        JavaManager.Instance.ShowAd(GameManager.UserId.ToString(), adSlotId);
+        JavaManager.Instance.ShowAd(GameManager.UserId.ToString(), GameManager.Instance.AdSlotId);
     }
 
 

@@ -95,16 +95,16 @@ public class 技能详情视图 : BaseViewModel<技能详情视图>
 
     private void On详情(ExitGames.Client.Photon.EventData response)
     {
-        GameUtils.TryReadDic(response.Parameters, (byte)3  , out string 名字);
-        GameUtils.TryReadDic(response.Parameters, (byte)2  , out string 分类);
-        GameUtils.TryReadDic(response.Parameters, (byte)10 , out string 描述);
-        GameUtils.TryReadDic(response.Parameters, (byte)4  , out int 等级);
-        GameUtils.TryReadDic(response.Parameters, (byte)13 , out bool 是否已装备);
-        GameUtils.TryReadDic(response.Parameters, (byte)7  , out QualityTypeCode 品质);
-        GameUtils.TryReadDic(response.Parameters, (byte)0  , out ObjectId id);
-        GameUtils.TryReadDic(response.Parameters, (byte)22 , out int 消耗元宝);
-        GameUtils.TryReadDic(response.Parameters, (byte)23 , out int 消耗银币);
-        GameUtils.TryReadDic(response.Parameters, (byte)24 , out int 消耗灵石);
+        GameUtils.TryReadDic(response.Parameters, 3, out string 名字);
+        GameUtils.TryReadDic(response.Parameters, 2, out string 分类);
+        GameUtils.TryReadDic(response.Parameters, 10, out string 描述);
+        GameUtils.TryReadDic(response.Parameters, 4, out int 等级);
+        GameUtils.TryReadDic(response.Parameters, 13, out bool 是否已装备);
+        GameUtils.TryReadDic(response.Parameters, 7, out QualityTypeCode 品质);
+        GameUtils.TryReadDic(response.Parameters, 0, out ObjectId id);
+        GameUtils.TryReadDic(response.Parameters, 22, out int 消耗元宝);
+        GameUtils.TryReadDic(response.Parameters, 23, out int 消耗银币);
+        GameUtils.TryReadDic(response.Parameters, 24, out int 消耗灵石);
         this.消耗元宝 = 消耗元宝;
         this.消耗银币 = 消耗银币;
         this.消耗灵石 = 消耗灵石;
@@ -120,7 +120,7 @@ public class 技能详情视图 : BaseViewModel<技能详情视图>
         // Cleared before reading, so a reply without key 9 shows no attributes instead of the
         // previous skill's.
         属性列表.Clear();
-        if (GameUtils.TryReadDic(response.Parameters, (byte)9, out IList baseInfos))
+        if (GameUtils.TryReadDic(response.Parameters, 9, out IList baseInfos))
         {
             // Each entry must be a Dictionary<byte, object>, or the foreach cast throws; both name
             // and value are read as strings.

@@ -31,7 +31,7 @@ public class 排行视图 : BaseViewModel<排行视图>
         // Cleared first, so a reply without key 1 leaves the list empty.
         ItemList.Clear();
         Debug.LogFormat("排行");
-        if (GameUtils.TryReadDic(response.Parameters, (byte)1, out IList items))
+        if (GameUtils.TryReadDic(response.Parameters, 1, out IList items))
         {
             Debug.LogFormat("排行" + items.Count);
             foreach (Dictionary<byte, object> item in items)

@@ -34,9 +34,9 @@ public class 提示框视图 : BaseViewModel<提示框视图>
     {
         var data = response.Parameters;
 
-        GameUtils.TryReadDic(data, (byte)1, out string message);
-        GameUtils.TryReadDic(data, (byte)2, out string title);
-        GameUtils.TryReadDic(data, (byte)3, out bool isShowQQ);
+        GameUtils.TryReadDic(data, 1, out string message);
+        GameUtils.TryReadDic(data, 2, out string title);
+        GameUtils.TryReadDic(data, 3, out bool isShowQQ);
         ShowQQ = isShowQQ;
         // Title is cleared before the real value is set, so a change is raised even when the new
         // title equals the old one.

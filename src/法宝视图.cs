@@ -39,7 +39,7 @@ public class 法宝视图 : BaseViewModel<法宝视图>
         // at 0.
         已激活列表.Clear();
         未激活列表.Clear();
-        if (GameUtils.TryReadDic(response.Parameters, (byte)1, out IList items))
+        if (GameUtils.TryReadDic(response.Parameters, 1, out IList items))
         {
             // Each entry must be a Dictionary<byte, object>; any other element type makes the
             // foreach cast throw.

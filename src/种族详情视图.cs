@@ -124,7 +124,7 @@ public class 种族详情视图 : BaseViewModel<种族详情视图>
     /// </summary>
     void On重置按钮()
     {
-        NetworkFactory.SendOperationEvent((short)OperationEventCode.洪荒_种族_重置, Id);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_种族_重置, Id);
     }
     void On卸下按钮()
     {

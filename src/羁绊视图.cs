@@ -72,12 +72,12 @@ public class 羁绊视图 : BaseViewModel<羁绊视图>
             foreach (Dictionary<byte, object> dic in list)
             {
                 GameUtils.TryReadDic<int>(dic, (byte)ParameterCode.Id, out int id);
-                // Keys 2 to 5 are read as raw bytes next to ParameterCode.Id, so the server must
+                // Keys 2 to 5 are read as raw numbers next to ParameterCode.Id, so the server must
                 // send name, level, introduction and active flag under exactly these keys.
-                GameUtils.TryReadDic<string>(dic, (byte)2, out string name);
-                GameUtils.TryReadDic<int>(dic, (byte)3, out int 等级);
-                GameUtils.TryReadDic<string>(dic, (byte)4, out string introduction);
-                GameUtils.TryReadDic<bool>(dic, (byte)5, out bool isActive);
+                GameUtils.TryReadDic<string>(dic, 2, out string name);
+                GameUtils.TryReadDic<int>(dic, 3, out int 等级);
+                GameUtils.TryReadDic<string>(dic, 4, out string introduction);
+                GameUtils.TryReadDic<bool>(dic, 5, out bool isActive);
                 var vm = new ItemViewModel { Id = id, 介绍 = introduction, 名字 = name, 等级 = 等级, IsActive= isActive };
                 // The lambda captures this vm, so each row's button sends its own Id.
                 vm.按钮 = new DelegateCommand(() => 点击按钮(vm));
@@ -87,7 +87,7 @@ public class 羁绊视图 : BaseViewModel<羁绊视图>
     }
     private void 点击按钮(ItemViewModel vm)
     {
-        NetworkFactory.SendOperationEvent((short)OperationEventCode.洪荒_点击物品, vm.Id);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_点击物品, vm.Id);
     }
     /// <summary>
     /// Only the request goes out here; the rows are filled when 洪荒_羁绊列表 arrives, which is heard

@@ -20,7 +20,7 @@ namespace Hope.Common.Code
         /// <summary>
         /// ServerId takes code 36 even though it is declared third.
         /// </summary>
-        [NetworkDataMember(Code = (byte)36)]
+        [NetworkDataMember(Code = 36)]
         public int ServerId { get; set; }
         [NetworkDataMember(Code = 3)]
         public string Name { get; set; }
@@ -45,7 +45,7 @@ namespace Hope.Common.Code
         /// </summary>
         [NetworkDataMember(Code = 11)]
         public List<IntItem> Gains { get; set; } = new List<IntItem>();
-        [NetworkDataMember(Code = (byte)34)]
+        [NetworkDataMember(Code = 34)]
         public List<IntItem> PveGains { get; set; } = new List<IntItem>();
         [NetworkDataMember(Code = 13)]
         public CreatureAttribute Attribute { get; set; } = new CreatureAttribute();

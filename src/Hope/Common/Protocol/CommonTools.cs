@@ -111,9 +111,7 @@ namespace Hope.Common.Protocol
         }
         public static int 获取绝对天数差(DateTime t1, DateTime t2)
         {
-            int result = Math.Abs((t1.Date - t2.Date).Days);
-
-            return result;
+            return Math.Abs((t1.Date - t2.Date).Days);
         }
 
         public static DateTime WeekStartTime

@@ -32,15 +32,12 @@ namespace Hope.Common.Protocol
                     }
                     else
                     {
-                        var returnTarget = Expression.Label(typeof(bool));
                         var propertyInit = Expression.Block(
                         Expression.IfThen(Expression.Equal(exp, Expression.Constant(null)), Expression.Assign(exp, Expression.New(p.PropertyType))));
                         var propertyCopy = Expression.Block(
                         Expression.IfThen(Expression.Equal(exp2, Expression.Constant(null)), Expression.Assign(exp2, Expression.New(p.PropertyType))));
                         if (p.PropertyType.IsGenericType)
                         {
-
-                            var type = p.PropertyType.GetGenericArguments()[0];
                             if (p.PropertyType.GetGenericTypeDefinition() == typeof(List<>))
                             {
                                 //递归调用
@@ -62,10 +59,10 @@ namespace Hope.Common.Protocol
                 }
 
             }
-            var returnTargetd = Expression.Label(typeof(T));
+            var returnTarget = Expression.Label(typeof(T));
 
-            list.Add(Expression.Return(returnTargetd, y));
-            list.Add(Expression.Label(returnTargetd, y));
+            list.Add(Expression.Return(returnTarget, y));
+            list.Add(Expression.Label(returnTarget, y));
             var method = Expression.Block(list);
             return Expression.Lambda<Func<T,T,T>>(method,x,y).Compile();
 
