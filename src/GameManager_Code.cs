@@ -190,8 +190,8 @@ public class GameManager : MonoBehaviour
             Destroy(gameObject);
         }
 
-        // -1 is SleepTimeout.NeverSleep, which keeps the screen on while the game runs.
-        Screen.sleepTimeout = -1;
+        // Keeps the screen on while the game runs.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
     //网络回调开始
@@ -241,7 +241,7 @@ public class GameManager : MonoBehaviour
     {
         // Parameter 1 must be a boxed string. A different type throws InvalidCastException here,
         // because this is a direct cast and not TryReadDic.
-        string message = (string) response.Parameters[1];
+        string message = (string) response.Parameters[(byte) DataKeyCode.Value];
         Debug.Log($"message pop is {message}");
         战斗视图.MessageCache.Add($"<color=red>【系统消息】</color>{message}");
     }

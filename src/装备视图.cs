@@ -385,20 +385,20 @@ public class 装备视图 :BaseViewModel< 装备视图 >
 
     private void 点击一键出售白色按钮()
     {
-        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)1);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)QualityTypeCode.白色);
     }
     private void 点击一键出售绿色按钮()
     {
-        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)2);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)QualityTypeCode.绿色);
     }
     private void 点击一键出售蓝色按钮()
     {
-        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)3);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)QualityTypeCode.蓝色);
     }
 
     private void 点击一键出售红色按钮()
     {
-        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)4);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_装备_一键出售, (byte)QualityTypeCode.红色);
     }
 
     private void 点击仓库按钮()

@@ -47,10 +47,9 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
     private void On货币_更新(EventData response)
     {
         long silver;
-        // Silver comes from key 1 and ingots come from key 3.
-        response.Parameters.TryReadDic(1, out silver);
+        response.Parameters.TryReadDic((byte)MoneyTypeCode.银币, out silver);
         long ingots;
-        response.Parameters.TryReadDic(3, out ingots);
+        response.Parameters.TryReadDic((byte)MoneyTypeCode.唯一元宝, out ingots);
         银币 = silver;
         元宝 = ingots;
     }
@@ -61,13 +60,13 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
     private void On洪荒_人物信息(EventData response)
     {
         string 角色名;
-        response.Parameters.TryReadDic(3, out 角色名);
+        response.Parameters.TryReadDic((byte)PlayerInfoCode.角色名, out 角色名);
         int 等级;
-        response.Parameters.TryReadDic(5, out 等级);
+        response.Parameters.TryReadDic((byte)PlayerInfoCode.等级, out 等级);
         long 经验;
-        response.Parameters.TryReadDic(6, out 经验);
+        response.Parameters.TryReadDic((byte)PlayerInfoCode.经验, out 经验);
         long 经验上限;
-        response.Parameters.TryReadDic(7, out 经验上限);
+        response.Parameters.TryReadDic((byte)PlayerInfoCode.升级需要经验, out 经验上限);
         int playerId;
         response.Parameters.TryReadDic(2, out playerId);
 

@@ -475,6 +475,11 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
     }
 
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+    }
+
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier => "stand-in-" + Environment.MachineName;
