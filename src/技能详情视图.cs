@@ -37,7 +37,7 @@ public class 技能详情视图 : BaseViewModel<技能详情视图>
     {
         // Looks up the page by category and name; if none matches, the error is logged and _view
         // stays null.
-        _view = Doozy.Runtime.UIManager.Containers.UIContainerComponent<Doozy.Runtime.UIManager.Containers.UIView>.database.FirstOrDefault(p => (p.Id.Category == "详情页" && p.Id.Name == "技能详情"));
+        _view = UIContainerComponent<UIView>.database.FirstOrDefault(p => (p.Id.Category == "详情页" && p.Id.Name == "技能详情"));
         if (_view == null)
         {
             Debug.LogErrorFormat("{0}页面丢失", GetType().Name);

@@ -48,7 +48,7 @@ public class 提示框视图 : BaseViewModel<提示框视图>
 
     protected override void OnStart()
     {
-        View = Doozy.Runtime.UIManager.Containers.UIContainerComponent<Doozy.Runtime.UIManager.Containers.UIView>.database.FirstOrDefault(p => (p.Id.Category == "功能页面" && p.Id.Name == "提示框"));
+        View = UIContainerComponent<UIView>.database.FirstOrDefault(p => (p.Id.Category == "功能页面" && p.Id.Name == "提示框"));
         if (View == null)
         {
             Debug.LogErrorFormat("提示框视图页面丢失");
